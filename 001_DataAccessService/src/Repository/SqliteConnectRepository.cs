@@ -8,7 +8,7 @@ namespace DataAccessService.Repository
     {
         public SQLiteConnection GetConn()
         {
-            string connStr = string.Format("Data Source={0}Data\\data.db", AppDomain.CurrentDomain.BaseDirectory);
+            string connStr = string.Format("Data Source={0}", System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "data.db"));
             SQLiteConnection conn = new SQLiteConnection(connStr);
             conn.Open();
             return conn;
