@@ -40,18 +40,16 @@ namespace DALVABEX.Service.Service.GeometryService
         {
             IGeometryCollection geometryColl = new PolylineClass();
 
-            ILine line = new LineClass();
-            // PutCoords replaces the same line each pass, so only the last pair of points
-            // survives; fewer than two points leave the line empty.
-            for (int i = 0; i < points.Count-1; i++)
-            {
-                line.PutCoords(points[i], points[i + 1]);
-            }
-            ISegment segmentLine = line as ISegment;
             ISegmentCollection segCol = new PathClass();
             object missing = Type.Missing;
-
-            segCol.AddSegment(segmentLine, ref missing, ref missing);
+            // One line for each pair of neighbouring points.
+            for (int i = 0; i < points.Count-1; i++)
+            {
+                ILine line = new LineClass();
+                line.PutCoords(points[i], points[i + 1]);
+                ISegment segmentLine = line as ISegment;
+                segCol.AddSegment(segmentLine, ref missing, ref missing);
+            }
 
             geometryColl.AddGeometry(segCol as IGeometry, ref missing, ref missing);
             IPolyline polyline=geometryColl as IPolyline;

@@ -173,7 +173,7 @@ namespace DALVABEX.Service.Service.ImageService
             }
             // The thumbnail gets a new GUID name in the Cache folder; thumbnailPath is not used,
             // and the Cache folder must already exist.
-            resutPath = string.Format("{0}Cache\\{1}.jpg", AppDomain.CurrentDomain.BaseDirectory, Guid.NewGuid().ToString());
+            resutPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache", Guid.NewGuid().ToString() + ".jpg");
             img.Save(resutPath, ImageFormat.Jpeg);
             imgDataset.Dispose();
             img.Dispose();
