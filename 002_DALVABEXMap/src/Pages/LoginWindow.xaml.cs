@@ -157,6 +157,12 @@ namespace DALVABEX.Map.Pages
         private void Login()
         {
             GSUser user = null;
+            // No account and no password: anonymous sign-in, as the failure message offers.
+            if (_userName.Length == 0 && _psw.Length == 0)
+            {
+                this.Dispatcher.Invoke(() => { ShowProgressBar(false); this.Hide(); new MainWindow().Show(); });
+                return;
+            }
             // Sign-in is tried only after the captcha passes. Both branches hide the progress bar
             // so the inputs are enabled again.
             if (CheackValidate(_validateCode))
