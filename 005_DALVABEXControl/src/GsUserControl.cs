@@ -29,7 +29,6 @@ namespace DALVABEX.Control
         /// </summary>
         public string GetLoginValidateImg(ref CookieContainer cookie)
         {
-            if (cookie == null) cookie = new CookieContainer();
             var request = GsWeb.Create("captcha", cookie);
             using (var response = request.GetResponse())
             {

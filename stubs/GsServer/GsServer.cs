@@ -77,7 +77,11 @@ namespace GsServer
             try { context = _listener.EndGetContext(ar); _listener.BeginGetContext(OnContext, null); }
             catch (Exception) { return; }
             try { Handle(context); }
-            catch (Exception ex) { Reply(context, 500, ex.Message); }
+            catch (Exception ex)
+            {
+                try { Reply(context, 500, ex.Message); }
+                catch (Exception) { }
+            }
         }
 
         void Handle(HttpListenerContext context)
