@@ -32,7 +32,7 @@ namespace DALVABEX.Map.UserControls
     /// <summary>
     /// 下载状态显示为文字；参数MB时把字节数显示为MB
     /// </summary>
-    public class StatusTextConverter : IValueConverter
+    public class DownloadTextConverter : IValueConverter
     {
         static readonly string[] Names = { "下载中", "下载出错", "已暂停", "已完成" };
 
