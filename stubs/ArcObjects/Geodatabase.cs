@@ -301,7 +301,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public class InMemoryWorkspace : IWorkspace, IFeatureWorkspace
     {
         readonly Dictionary<string, IFeatureClass> _classes = new Dictionary<string, IFeatureClass>();
-        public string Name { get; internal set; }
         public IEnumDataset get_Datasets(esriDatasetType type) { return new EnumDataset(_classes.Values); }
         public IFeatureClass OpenFeatureClass(string name) { return _classes[name]; }
 
@@ -360,7 +359,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
 
         public IWorkspaceName Create(string parentDirectory, string name, IPropertySet connection, int hWnd)
         {
-            var workspace = new InMemoryWorkspace { Name = name };
+            var workspace = new InMemoryWorkspace();
             return new WorkspaceName(() => workspace);
         }
     }

@@ -222,12 +222,11 @@ namespace ESRI.ArcGIS.Geometry
         ISpatialReference CreateGeographicCoordinateSystem(int code);
     }
 
-    /// <summary>A spatial reference parsed by GDAL: its name, its EPSG code (0 when none is found) and its WKT source.</summary>
+    /// <summary>A spatial reference parsed by GDAL: its name, its EPSG code (0 when none is found) and GDAL's own object.</summary>
     public class SpatialReferenceClass : ISpatialReference
     {
         public string Name { get; internal set; }
         public int FactoryCode { get; internal set; }
-        internal bool IsProjected { get; set; }
         internal OSGeo.OSR.SpatialReference Osr { get; set; }
     }
 
@@ -259,7 +258,7 @@ namespace ESRI.ArcGIS.Geometry
                 if (match != null && confidence >= 70) srs = match;
             }
             int.TryParse(srs.GetAuthorityCode(null), out int code);
-            return new SpatialReferenceClass { Name = srs.GetName(), FactoryCode = code, IsProjected = srs.IsProjected() != 0, Osr = srs };
+            return new SpatialReferenceClass { Name = srs.GetName(), FactoryCode = code, Osr = srs };
         }
     }
 
