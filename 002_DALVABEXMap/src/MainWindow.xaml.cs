@@ -144,6 +144,8 @@ namespace DALVABEX.Map
 
         private void Close_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // The click must not reach the title bar's DragMove: the button is up after the box.
+            e.Handled = true;
             if (System.Windows.MessageBox.Show("是否确认退出？", "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
                 if (!_isClosed)

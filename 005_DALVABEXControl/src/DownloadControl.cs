@@ -34,7 +34,7 @@ namespace DALVABEX.Control
         public void Download(DownloadFile file, bool isResume, bool start)
         {
             string path = Path.Combine(file.SavePath, file.FileName);
-            long done = File.Exists(path) ? new FileInfo(path).Length : 0;
+            long done = isResume && File.Exists(path) ? new FileInfo(path).Length : 0;
             if (file.FileSize > 0) file.ProgressValue = done * 100.0 / file.FileSize;
             if (start) file.Status = (long)Status.Downloading;
             if (!isResume) _sqliteService.DeleteItem("DownloadFile", "DataId", file.DataId.ToString());

@@ -46,12 +46,19 @@ namespace DALVABEX.Control
             for (int i = 0; i < form.Length; i += 2)
                 body.AppendFormat("{0}{1}={2}", i == 0 ? "" : "&", form[i], Uri.EscapeDataString(form[i + 1] ?? ""));
             byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
-            using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+            try
+            {
+                using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+            }
+            catch (WebException)
+            {
+                return null;
+            }
             return Read(request);
         }
 
         /// <summary>
-        /// 读取应答正文；服务器拒绝时返回null
+        /// 读取应答正文；服务器拒绝或无法连接时返回null
         /// </summary>
         private static string Read(HttpWebRequest request)
         {
@@ -61,9 +68,9 @@ namespace DALVABEX.Control
                 using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                     return reader.ReadToEnd();
             }
-            catch (WebException ex) when (ex.Response is HttpWebResponse)
+            catch (WebException ex)
             {
-                ex.Response.Dispose();
+                if (ex.Response != null) ex.Response.Dispose();
                 return null;
             }
         }

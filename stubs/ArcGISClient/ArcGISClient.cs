@@ -31,8 +31,23 @@ namespace ESRI.ArcGIS.Client
     {
         public Envelope FullExtent { get; protected set; }
         public SpatialReference SpatialReference { get; protected set; }
+        public TileInfo TileInfo { get; protected set; }
         public virtual void Initialize() { }
         public abstract string GetTileUrl(int level, int row, int col);
+    }
+
+    /// <summary>A tiling scheme: tile size, the top-left origin, one Lod per level.</summary>
+    public class TileInfo
+    {
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public MapPoint Origin { get; set; }
+        public Lod[] Lods { get; set; }
+    }
+
+    public class Lod
+    {
+        public double Resolution { get; set; }
     }
 
     public class LayerCollection : ObservableCollection<Layer> { }

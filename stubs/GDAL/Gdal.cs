@@ -65,7 +65,13 @@ namespace OSGeo.GDAL
         public int RasterXSize { get { return Native.GDALGetRasterXSize(_handle); } }
         public int RasterYSize { get { return Native.GDALGetRasterYSize(_handle); } }
         public int RasterCount { get { return Native.GDALGetRasterCount(_handle); } }
-        public Band GetRasterBand(int number) { return new Band(Native.GDALGetRasterBand(_handle, number)); }
+
+        public Band GetRasterBand(int number)
+        {
+            IntPtr band = Native.GDALGetRasterBand(_handle, number);
+            if (band == IntPtr.Zero) throw new ApplicationException(Native.LastError());
+            return new Band(band);
+        }
 
         public void Dispose()
         {

@@ -29,15 +29,25 @@ namespace DALVABEX.Tests
                 Scene(4, "LE7-in", 12, "2020-05-03", 5, 116, 40),
                 Scene(5, "LC8-far", 11, "2020-05-04", 5, 100, 20),
                 Scene(6, "LC8-edge", 11, "2020-05-05", 5, 117.5, 41.5)));
-            int port;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             _server = new GsServer.GsServer(port, _dataDir);
             _server.Start();
-            new SqliteService().ExcuteSql(new SqliteService().GetConn(), "update SysConfig set Port=" + port + " where Type='GSCLOUD'");
+            PointServerAt(port);
             AppConstant.CookieContainer = new CookieContainer();
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        static void PointServerAt(int port)
+        {
+            new SqliteService().ExcuteSql(new SqliteService().GetConn(), "update SysConfig set Port=" + port + " where Type='GSCLOUD'");
         }
 
         static string Scene(int id, string dataid, int set, string date, double cloud, double lon, double lat)
@@ -83,6 +93,13 @@ namespace DALVABEX.Tests
             control.CheackValidate(_server.CaptchaAnswer(code), code, ref AppConstant.CookieContainer);
             Assert.NotNull(control.LoginWeb("ann", "secret", code, ref AppConstant.CookieContainer));
             Assert.Single(control.GetDBUserList());
+        }
+
+        [Fact]
+        public void SignIn_UnreachableServerGivesNull()
+        {
+            PointServerAt(FreePort());
+            Assert.Null(new GsUserControl().LoginWeb("ann", "secret", "code", ref AppConstant.CookieContainer));
         }
 
         [Fact]

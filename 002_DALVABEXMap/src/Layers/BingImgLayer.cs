@@ -9,6 +9,9 @@ namespace DALVABEX.Map.Layers
     /// </summary>
     public class BingImgLayer : TiledMapServiceLayer
     {
+        const double Corner = 20037508.3427892;
+        const int TileSize = 256, LevelCount = 20;
+
         public BingImgLayer()
         {
             Initialize();
@@ -16,8 +19,20 @@ namespace DALVABEX.Map.Layers
 
         public override void Initialize()
         {
-            FullExtent = new Envelope(-20037508.3427892, -20037508.3427892, 20037508.3427892, 20037508.3427892);
+            FullExtent = new Envelope(-Corner, -Corner, Corner, Corner);
             SpatialReference = new SpatialReference(3857);
+            // 切片方案：256×256，原点为左上角，每级分辨率减半
+            TileInfo = new TileInfo
+            {
+                Width = TileSize,
+                Height = TileSize,
+                Origin = new MapPoint(-Corner, Corner) { SpatialReference = SpatialReference },
+                Lods = new Lod[LevelCount]
+            };
+            double resolution = Corner * 2 / TileSize;
+            for (int i = 0; i < LevelCount; i++, resolution /= 2)
+                TileInfo.Lods[i] = new Lod { Resolution = resolution };
+            base.Initialize();
         }
 
         public override string GetTileUrl(int level, int row, int col)

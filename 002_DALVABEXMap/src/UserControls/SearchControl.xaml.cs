@@ -34,7 +34,8 @@ namespace DALVABEX.Map.UserControls
             InitializeComponent();
             BeginDate.SelectedDate = DateTime.Today.AddYears(-1);
             EndDate.SelectedDate = DateTime.Today;
-            DataSetTree.ItemsSource = _gsCloudControl.GetGSDataSetTree();
+            //每次显示时重新读取数据集目录（设置按钮会更新本地库）
+            Loaded += (s, e) => DataSetTree.ItemsSource = _gsCloudControl.GetGSDataSetTree();
         }
 
         private void Rectangle_Click(object sender, RoutedEventArgs e)
