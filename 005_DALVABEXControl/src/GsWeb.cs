@@ -45,25 +45,18 @@ namespace DALVABEX.Control
             var body = new StringBuilder();
             for (int i = 0; i < form.Length; i += 2)
                 body.AppendFormat("{0}{1}={2}", i == 0 ? "" : "&", form[i], Uri.EscapeDataString(form[i + 1] ?? ""));
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
-            try
-            {
-                using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
-            }
-            catch (WebException)
-            {
-                return null;
-            }
-            return Read(request);
+            return Read(request, Encoding.UTF8.GetBytes(body.ToString()));
         }
 
         /// <summary>
-        /// 读取应答正文；服务器拒绝或无法连接时返回null
+        /// 发送请求正文（若有）并读取应答正文；服务器拒绝或无法连接时返回null
         /// </summary>
-        private static string Read(HttpWebRequest request)
+        private static string Read(HttpWebRequest request, byte[] body = null)
         {
             try
             {
+                if (body != null)
+                    using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
                 using (var response = request.GetResponse())
                 using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                     return reader.ReadToEnd();
