@@ -1,6 +1,8 @@
 using DALVABEX.Model;
 using DataAccessService.Model;
+using DataAccessService.Repository;
 using DataAccessService.Service;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -8,6 +10,12 @@ namespace DALVABEX.Tests
 {
     public class DataAccessTests : StoreTest
     {
+        public class Flag
+        {
+            public long Id { get; set; }
+            public bool IsOn { get; set; }
+        }
+
         [Fact]
         public void SqliteStore_ReadsWritesAndRollsBack()
         {
@@ -65,6 +73,24 @@ namespace DALVABEX.Tests
                 tran.Commit();
             }
             Assert.Empty(service.GetList<GSUser>("UserName='cid'"));
+
+            // a key that is text, with a quote in it, is taken as a value
+            Assert.True(service.AddItem(new GSUser { UserName = "o'neil", Name = "O" }, "Id"));
+            var oneil = service.GetList<GSUser>("UserName='o''neil'").Single();
+            oneil.Name = "Oona";
+            Assert.True(service.UpdateItem(oneil, "UserName", "o'neil"));
+            Assert.Equal("Oona", service.GetList<GSUser>("UserName='o''neil'").Single().Name);
+            using (var conn = service.GetConn())
+            {
+                var tran = conn.BeginTransaction();
+                Assert.True(service.DeleteItem(conn, tran, "GSUser", "UserName", "o'neil"));
+                tran.Commit();
+            }
+            Assert.Empty(service.GetList<GSUser>("UserName='o''neil'"));
+
+            // a boolean column gives a true property
+            Assert.True(service.ExcuteSql(service.GetConn(), "create table Flag (Id INTEGER, IsOn BOOLEAN); insert into Flag values (1, 1)"));
+            Assert.True(service.QueryList<Flag>("select * from Flag").Single().IsOn);
         }
 
         [Fact]
@@ -94,12 +120,36 @@ namespace DALVABEX.Tests
             var ds = service.QuerySQL("select count(*) from GSUser where Type=1");
             Assert.Equal(2L, System.Convert.ToInt64(ds.Tables[0].Rows[0][0]));
             Assert.False(service.ExcuteSQL("insert into NoSuchTable values (1)"));
+
+            Assert.True(service.Update(bob, "UserName", "bob"));
+            // an insert leaves no connection open behind it
+            System.Func<long> connected = () => System.Convert.ToInt64(service.QuerySQL("show status like 'Threads_connected'").Tables[0].Rows[0][1]);
+            long before = connected();
+            for (int i = 0; i < 5; i++) Assert.True(service.Add(new GSUser { UserName = "fay" + i }, "Id"));
+            Assert.True(connected() - before < 2);
         }
 
         [Fact]
         public void MsSql_UnreachableServerGivesNoConnection()
         {
-            Assert.Null(new MsSqlService().GetConn());
+            var service = new MsSqlService();
+            Assert.Null(service.GetConn());
+            Assert.Null(service.QuerySQL("select 1"));
+            Assert.Null(service.QueryList<SysConfig>("select 1"));
+            Assert.False(service.ExcuteSql("select 1"));
+            var repository = new MsSQLExcuteRepository();
+            Assert.Null(repository.ExcuteQuerySQL(null, null, "select 1"));
+            Assert.Null(repository.ExcuteQuerySQL<SysConfig>(null, null, "select 1"));
+        }
+
+        [Fact]
+        public void MsSqlStatements_NameOnlyTheTablesColumnsAndBindTheKey()
+        {
+            var entity = new MsSQLEntityRepository();
+            var columns = new List<string> { "UserName", "Name" };
+            var user = new GSUser { Id = 7, UserName = "ann", Psw = "p", Name = "Ann" };
+            Assert.Equal("insert into GSUser (UserName,Name ) values ('ann','Ann')", entity.GetInsertSql(user, "Id", columns));
+            Assert.Equal("UPDATE GSUser set UserName='ann',Name='Ann' where Id=@id", entity.GetUpdateSql(user, "Id", "7", columns));
         }
     }
 }

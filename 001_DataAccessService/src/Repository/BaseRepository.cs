@@ -44,7 +44,8 @@ namespace DataAccessService.Repository
 
                     if (pi.PropertyType.Name == "Boolean")
                     {
-                        pi.SetValue(t, dr[pi.Name.ToUpper()].ToString() == "1", null);
+                        var cell = dr[pi.Name.ToUpper()];
+                        pi.SetValue(t, cell is bool ? (bool)cell : cell.ToString() == "1", null);
                     }
                     else
                     {
@@ -173,7 +174,7 @@ namespace DataAccessService.Repository
                 }
             }
             string sql = sb.ToString().Substring(0, sb.ToString().Length - 1);
-            sql += string.Format(" where " + idField + "=" + id);
+            sql += string.Format(" where " + idField + "=@id");
             return sql;
         }
     }

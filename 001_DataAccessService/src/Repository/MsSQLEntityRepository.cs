@@ -31,6 +31,10 @@ namespace DataAccessService.Repository
                 {
                     continue;
                 }
+                if (!tableColumns.Any(x => x.ToUpper() == pi.Name.ToUpper()))
+                {
+                    continue;
+                }
                 Regex r = new Regex(@"^[0-9]+$");
                 var match = r.Match(value.ToString());
                 if (match.Success && !Object.Equals(value.GetType(), typeof(string)))
@@ -87,6 +91,10 @@ namespace DataAccessService.Repository
                 {
                     continue;
                 }
+                if (!tableColumns.Any(x => x.ToUpper() == pi.Name.ToUpper()))
+                {
+                    continue;
+                }
                 Regex r = new Regex(@"^[0-9]+$");
                 var match = r.Match(value.ToString());
                 if (match.Success && !Object.Equals(value.GetType(), typeof(string)))
@@ -107,7 +115,7 @@ namespace DataAccessService.Repository
                 }
             }
             string sql = sb.ToString().Substring(0, sb.ToString().Length - 1);
-            sql += string.Format(" where " + idField + "=" + id);
+            sql += string.Format(" where " + idField + "=@id");
             return sql;
         }
     }

@@ -8,12 +8,13 @@ namespace DataAccessService.Repository
 {
     public class MsSQLExcuteRepository : BaseRepository
     {
-        public bool ExcuteSQL( SqlConnection conn,string sql)
+        public bool ExcuteSQL( SqlConnection conn,string sql, params SqlParameter[] parameters)
         {
             try
             {
                 SqlCommand sqlComm = new SqlCommand(sql, conn);
-                sqlComm.CommandTimeout = 60000;
+                sqlComm.Parameters.AddRange(parameters);
+                sqlComm.CommandTimeout = 60;
                 int count = sqlComm.ExecuteNonQuery();
                 return true;
 
@@ -42,7 +43,7 @@ namespace DataAccessService.Repository
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                return result;
+                return null;
             }
         }
         public DataSet ExcuteQuerySQL(SqlConnection conn, string sql)
@@ -59,7 +60,7 @@ namespace DataAccessService.Repository
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-
+                return null;
             }
             return ds;
         }
@@ -77,15 +78,16 @@ namespace DataAccessService.Repository
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-
+                return null;
             }
             return ds;
         }
-        public bool ExcuteSQL(SqlConnection conn,SqlTransaction tran, string sql)
+        public bool ExcuteSQL(SqlConnection conn,SqlTransaction tran, string sql, params SqlParameter[] parameters)
         {
             try
             {
                 SqlCommand sqlComm = new SqlCommand(sql, conn,tran);
+                sqlComm.Parameters.AddRange(parameters);
              
                 int count = sqlComm.ExecuteNonQuery();
             
@@ -114,7 +116,7 @@ namespace DataAccessService.Repository
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                
+                return null;
             }
             return result;
         }

@@ -10,11 +10,12 @@ namespace DataAccessService.Repository
 {
     public class SqliteExcuteRepository : BaseRepository
     {
-        public bool ExcuteSQL(SQLiteConnection conn,string sql)
+        public bool ExcuteSQL(SQLiteConnection conn,string sql, params SQLiteParameter[] parameters)
         {
             try
             {
                 SQLiteCommand sqlComm = new SQLiteCommand(sql, conn);
+                sqlComm.Parameters.AddRange(parameters);
                
                 int count = sqlComm.ExecuteNonQuery();
                 return true;
@@ -61,15 +62,16 @@ namespace DataAccessService.Repository
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-
+                return null;
             }
             return ds;
         }
-        public bool ExcuteSQL(SQLiteConnection conn,SQLiteTransaction tran, string sql)
+        public bool ExcuteSQL(SQLiteConnection conn,SQLiteTransaction tran, string sql, params SQLiteParameter[] parameters)
         {
             try
             {
                 SQLiteCommand sqlComm = new SQLiteCommand(sql, conn,tran);
+                sqlComm.Parameters.AddRange(parameters);
 
                 int count = sqlComm.ExecuteNonQuery();
               
@@ -99,7 +101,7 @@ namespace DataAccessService.Repository
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-               
+                return null;
             }
             return result;
         }

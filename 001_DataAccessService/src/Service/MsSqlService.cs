@@ -95,7 +95,7 @@ namespace DataAccessService.Service
             }
             catch (Exception ex)
             {
-
+                return null;
             }
             finally
             {
@@ -147,7 +147,8 @@ namespace DataAccessService.Service
         {
             SqlConnection conn = GetConn();
             DataSet ds = excuteRepository.ExcuteQuerySQL(conn, sql);
-            conn.Close();
+            if (conn != null)
+                conn.Close();
             return ds;
         }
         #endregion
@@ -175,7 +176,8 @@ namespace DataAccessService.Service
             }
             finally
             {
-                conn.Close();
+                if (conn != null)
+                    conn.Close();
             }
         }
         /// <summary>
@@ -255,7 +257,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             var sql = GetUpdateSql(item, idField, id, tableColumns);
 
-            bool success = excuteRepository.ExcuteSQL(conn, sql);
+            bool success = excuteRepository.ExcuteSQL(conn, sql, new SqlParameter("@id", id));
             if (conn != null)
                 conn.Close();
             return success;
@@ -269,8 +271,8 @@ namespace DataAccessService.Service
         {
             SqlConnection conn = GetConn();
 
-            string sql = string.Format("delete from {0} where {1}={2}", tableName, idField, id);
-            bool success = excuteRepository.ExcuteSQL(conn, sql);
+            string sql = string.Format("delete from {0} where {1}=@id", tableName, idField);
+            bool success = excuteRepository.ExcuteSQL(conn, sql, new SqlParameter("@id", id));
             if (conn != null)
                 conn.Close();
             return success;
@@ -298,8 +300,8 @@ namespace DataAccessService.Service
         /// <returns></returns>
         public bool DeleteItem(SqlConnection conn, SqlTransaction tran, string tableName, string idField, string id)
         {
-            string sql = string.Format("delete from {0} where {1}='{2}'", tableName, idField, id);
-            bool success = excuteRepository.ExcuteSQL(conn, tran, sql);
+            string sql = string.Format("delete from {0} where {1}=@id", tableName, idField);
+            bool success = excuteRepository.ExcuteSQL(conn, tran, sql, new SqlParameter("@id", id));
             return success;
         }
 
@@ -314,7 +316,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, tran, typeof(T).Name);
             var sql = GetUpdateSql(item, idField, id, tableColumns);
 
-            bool success = excuteRepository.ExcuteSQL(conn, tran, sql);
+            bool success = excuteRepository.ExcuteSQL(conn, tran, sql, new SqlParameter("@id", id));
             return success;
         }
 

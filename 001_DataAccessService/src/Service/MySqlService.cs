@@ -74,6 +74,7 @@ namespace DataAccessService.Service
             MySqlConnection conn = GetConn();
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             string sql = mySQLExcuteRepository.GetInsertSql(item, field, tableColumns);
+            conn.Close();
 
             return ExcuteSQL(sql);
         }
@@ -92,7 +93,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             string sql = mySQLExcuteRepository.GetUpdateSql(item, field, id, tableColumns);
 
-            bool success = mySQLExcuteRepository.ExcuteSQL(conn, sql);
+            bool success = mySQLExcuteRepository.ExcuteSQL(conn, sql, new MySqlParameter("@id", id));
             conn.Close();
             return success;
         }

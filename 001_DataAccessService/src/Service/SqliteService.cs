@@ -49,7 +49,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             string sql = GetUpdateSql(item, idField, id, tableColumns);
 
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, sql);
+            bool success = sqliteExcuteRepository.ExcuteSQL(conn, sql, new SQLiteParameter("@id", id));
             if (conn != null)
                 conn.Close();
             return success;
@@ -66,8 +66,8 @@ namespace DataAccessService.Service
         {
             SQLiteConnection conn = GetConn();
 
-            string sql = string.Format("delete from {0} where {1}={2}", tableName, idField, id);
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, sql);
+            string sql = string.Format("delete from {0} where {1}=@id", tableName, idField);
+            bool success = sqliteExcuteRepository.ExcuteSQL(conn, sql, new SQLiteParameter("@id", id));
             if (conn != null)
                 conn.Close();
             return success;
@@ -102,8 +102,8 @@ namespace DataAccessService.Service
         /// <returns></returns>
         public bool DeleteItem(SQLiteConnection conn, SQLiteTransaction tran, string tableName, string idField, string id)
         {
-            string sql = string.Format("delete from {0} where {1}={2}", tableName, idField, id);
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql);
+            string sql = string.Format("delete from {0} where {1}=@id", tableName, idField);
+            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql, new SQLiteParameter("@id", id));
             return success;
         }
 
@@ -119,7 +119,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             var sql = GetUpdateSql(item, idField, id, tableColumns);
 
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql);
+            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql, new SQLiteParameter("@id", id));
             return success;
         }
 

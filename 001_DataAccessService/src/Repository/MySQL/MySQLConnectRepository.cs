@@ -14,8 +14,9 @@ namespace DataAccessService.Repository.MySQL
                 conn.Open();
                 return conn;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine(ex.Message);
                 return null;
             }
         }

@@ -10,12 +10,13 @@ namespace DataAccessService.Repository.MySQL
 {
     public class MySQLExcuteRepository:BaseRepository
     {
-        public bool ExcuteSQL(MySqlConnection conn, string sql)
+        public bool ExcuteSQL(MySqlConnection conn, string sql, params MySqlParameter[] parameters)
         {
             try
             {
                 MySqlCommand sqlComm = new MySqlCommand(sql, conn);
-                sqlComm.CommandTimeout = 60000;
+                sqlComm.Parameters.AddRange(parameters);
+                sqlComm.CommandTimeout = 60;
                 int count = sqlComm.ExecuteNonQuery();
                 return true;
 
@@ -106,11 +107,12 @@ namespace DataAccessService.Repository.MySQL
             }
             return ds;
         }
-        public bool ExcuteSQL(MySqlConnection conn, MySqlTransaction tran, string sql)
+        public bool ExcuteSQL(MySqlConnection conn, MySqlTransaction tran, string sql, params MySqlParameter[] parameters)
         {
             try
             {
                 MySqlCommand sqlComm = new MySqlCommand(sql, conn,tran);
+                sqlComm.Parameters.AddRange(parameters);
                 int count = sqlComm.ExecuteNonQuery();
                 return true;
 
