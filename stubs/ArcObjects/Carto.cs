@@ -212,7 +212,7 @@ namespace ESRI.ArcGIS.Carto
         Indexed<string> Description { get; }
     }
 
-    /// <summary>Update classifies the first band into ClassCount equal intervals from its statistics; set breaks replace them.</summary>
+    /// <summary>Update classifies the first band into ClassCount equal intervals from its statistics: break 0 is the minimum, break i + 1 ends class i; set breaks replace them.</summary>
     public class RasterClassifyColorRampRendererClass : IRasterClassifyColorRampRenderer, IRasterRenderer, IRasterClassifyUIProperties
     {
         public int ClassCount { get; set; }
@@ -228,8 +228,8 @@ namespace ESRI.ArcGIS.Carto
             if (Break.Count > 0 || ClassCount == 0) return;
             var band = ((IRasterBandCollection)Raster).Item(0);
             if (band.Histogram == null) band.ComputeStatsAndHist();
-            for (int i = 0; i < ClassCount; i++)
-                Break[i] = band.Minimum + (band.Maximum - band.Minimum) * (i + 1) / ClassCount;
+            for (int i = 0; i <= ClassCount; i++)
+                Break[i] = band.Minimum + (band.Maximum - band.Minimum) * i / ClassCount;
         }
     }
 

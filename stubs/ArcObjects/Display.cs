@@ -113,7 +113,7 @@ namespace ESRI.ArcGIS.Display
         IEnumStyleGalleryItem get_Items(string className, string styleSet, string category);
     }
 
-    public interface IStyleGalleryStorage { void AddFile(string path); }
+    public interface IStyleGalleryStorage { void AddFile(string path); void RemoveFile(string path); }
 
     internal class StyleGalleryItem : IStyleGalleryItem
     {
@@ -143,6 +143,8 @@ namespace ESRI.ArcGIS.Framework
         {
             _files[path] = File.ReadAllLines(path).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split('\t')).ToList();
         }
+
+        public void RemoveFile(string path) { _files.Remove(path); }
 
         public IEnumStyleGalleryItem get_Items(string className, string styleSet, string category)
         {

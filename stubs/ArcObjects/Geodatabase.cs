@@ -338,15 +338,15 @@ namespace ESRI.ArcGIS.DataSourcesGDB
 
     public interface SdeWorkspaceFactory : IWorkspaceFactory { }
 
-    /// <summary>SDE connections: a PostgreSQL instance opens through OGR's PostgreSQL driver; SQL Server and Oracle can't be reached here.</summary>
+    /// <summary>SDE connections: a PostgreSQL instance ("sde:postgresql:" and its server) opens through OGR's PostgreSQL driver; SQL Server and Oracle can't be reached here.</summary>
     public class SdeWorkspaceFactoryClass : OgrWorkspaceFactory, SdeWorkspaceFactory
     {
         public override IWorkspace Open(IPropertySet connection, int hWnd)
         {
             string instance = (connection.GetProperty("INSTANCE") as string ?? "").ToLowerInvariant();
-            if (!instance.StartsWith("sde:postgresql:"))
+            if (!instance.StartsWith("sde:postgresql:") || instance.Length == "sde:postgresql:".Length)
                 throw new System.Runtime.InteropServices.COMException("server unreachable: " + instance);
-            string pg = string.Format("PG:host='{0}' dbname='{1}' user='{2}' password='{3}'", connection.GetProperty("SERVER"),
+            string pg = string.Format("PG:host='{0}' dbname='{1}' user='{2}' password='{3}'", ((string)connection.GetProperty("INSTANCE")).Substring("sde:postgresql:".Length),
                 connection.GetProperty("DATABASE"), connection.GetProperty("USER"), connection.GetProperty("PASSWORD"));
             return new OgrWorkspace(pg, true);
         }
@@ -374,14 +374,13 @@ namespace ESRI.ArcGIS.DataSourcesFile
     /// <summary>A shapefile workspace is a folder, opened by OGR's shapefile driver.</summary>
     public class ShapefileWorkspaceFactoryClass : OgrWorkspaceFactory
     {
-        public override IWorkspace OpenFromFile(string path, int hWnd) { return new OgrWorkspace(path, true); }
-
-        public override IWorkspaceName Create(string parentDirectory, string name, IPropertySet connection, int hWnd)
+        /// <summary>A folder that holds no shapefile yet opens as an empty workspace.</summary>
+        public override IWorkspace OpenFromFile(string path, int hWnd)
         {
             Ogr.RegisterAll();
-            string folder = Path.Combine(parentDirectory, name);
-            Directory.CreateDirectory(folder);
-            return new WorkspaceName(() => new OgrWorkspace(Ogr.GetDriverByName("ESRI Shapefile").CreateDataSource(folder, null), folder));
+            if (Directory.Exists(path) && Directory.GetFiles(path, "*.shp").Length == 0)
+                return new OgrWorkspace(Ogr.GetDriverByName("ESRI Shapefile").CreateDataSource(path, null), path);
+            return new OgrWorkspace(path, true);
         }
     }
 }

@@ -47,7 +47,8 @@ namespace OSGeo.OGR
         [DllImport(Lib)] public static extern void OGR_Fld_Destroy(IntPtr field);
         [DllImport(Lib)] public static extern IntPtr OGR_F_GetGeometryRef(IntPtr feature);
         [DllImport(Lib)] public static extern void OGR_F_Destroy(IntPtr feature);
-        [DllImport(Lib)] public static extern IntPtr OGR_G_Boundary(IntPtr geometry);
+        [DllImport(Lib)] public static extern int OGR_G_GetGeometryCount(IntPtr geometry);
+        [DllImport(Lib)] public static extern IntPtr OGR_G_GetGeometryRef(IntPtr geometry, int i);
         [DllImport(Lib)] public static extern int OGR_G_GetPointCount(IntPtr geometry);
         [DllImport(Lib)] public static extern void OGR_G_GetPointZM(IntPtr geometry, int i, out double x, out double y, out double z, out double m);
         [DllImport(Lib)] public static extern void OGR_G_DestroyGeometry(IntPtr geometry);
@@ -197,7 +198,8 @@ namespace OSGeo.OGR
         readonly bool _owned;
         internal Geometry(IntPtr handle, bool owned) { _handle = handle; _owned = owned; }
 
-        public Geometry GetBoundary() { return new Geometry(OgrNative.OGR_G_Boundary(_handle), true); }
+        public int GetGeometryCount() { return OgrNative.OGR_G_GetGeometryCount(_handle); }
+        public Geometry GetGeometryRef(int i) { return new Geometry(OgrNative.OGR_G_GetGeometryRef(_handle, i), false); }
         public int GetPointCount() { return OgrNative.OGR_G_GetPointCount(_handle); }
 
         public void GetPoint(int i, double[] point)

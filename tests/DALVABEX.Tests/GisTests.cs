@@ -105,9 +105,8 @@ namespace DALVABEX.Tests
             Assert.Equal(4326, memory.Fields.get_Field(2).GeometryDef.SpatialReference.FactoryCode);
 
             var shp = service.CreateShpFeatureClass(sr, esriGeometryType.esriGeometryPolyline, fields, Path.Combine(_dir, "roads.shp"));
-            Assert.True(File.Exists(Path.Combine(_dir, "roads", "roads.shp")));
-            Assert.Contains("WGS", File.ReadAllText(Path.Combine(_dir, "roads", "roads.prj")));
-            var reopened = new DataOpenService().OpenFromShp(Path.Combine(_dir, "roads", "roads.shp")).FeatureClass;
+            Assert.Contains("WGS", File.ReadAllText(Path.Combine(_dir, "roads.prj")));
+            var reopened = new DataOpenService().OpenFromShp(Path.Combine(_dir, "roads.shp")).FeatureClass;
             Assert.Equal(new[] { esriFieldType.esriFieldTypeString, esriFieldType.esriFieldTypeDouble, esriFieldType.esriFieldTypeGeometry },
                 Enumerable.Range(0, reopened.Fields.FieldCount).Select(i => reopened.Fields.get_Field(i).Type).ToArray());
             Assert.Equal(esriGeometryType.esriGeometryPolyline, reopened.ShapeType);
@@ -179,6 +178,16 @@ namespace DALVABEX.Tests
             Assert.Equal("polygon", type);
             Assert.Equal(2, features.Count);
             Assert.Equal(Small, features[1].SelectMany(p => p));
+
+            // a polygon with a hole gives its outer ring, a line its own points
+            File.WriteAllText(Path.Combine(_dir, "holed.geojson"), "{\"type\":\"Polygon\",\"coordinates\":[[[0,0],[0,10],[10,10],[10,0],[0,0]],[[1,1],[2,1],[2,2],[1,2],[1,1]]]}");
+            Ogr2Ogr("-f", "ESRI Shapefile", Path.Combine(_dir, "holed.shp"), Path.Combine(_dir, "holed.geojson"));
+            Assert.Equal(Square, new GeometryStructService().GetShpPoints(Path.Combine(_dir, "holed.shp"), out type).Single().SelectMany(p => p));
+            File.WriteAllText(Path.Combine(_dir, "path.geojson"), "{\"type\":\"LineString\",\"coordinates\":[[0,0],[1,2],[3,2]]}");
+            Ogr2Ogr("-f", "ESRI Shapefile", Path.Combine(_dir, "path.shp"), Path.Combine(_dir, "path.geojson"));
+            features = new GeometryStructService().GetShpPoints(Path.Combine(_dir, "path.shp"), out type);
+            Assert.Equal("polyline", type);
+            Assert.Equal(new[] { 0.0, 0, 1, 2, 3, 2 }, features.Single().SelectMany(p => p));
         }
 
         [Fact]
@@ -218,12 +227,10 @@ namespace DALVABEX.Tests
         [Fact]
         public void ImageCreate_ThumbnailSize()
         {
-            string cache = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache");
+            string thumb = Path.Combine(_dir, "thumb.jpg");
             foreach (var c in new[] { Tuple.Create(1, 1000, 500, 800, 400), Tuple.Create(3, 300, 1200, 200, 800), Tuple.Create(3, 40, 20, 40, 20) })
             {
-                var before = Directory.GetFiles(cache);
-                Assert.True(new ImageCreateService().CreateImgThumbnail(Pnm("img.pnm", c.Item1, c.Item2, c.Item3), null));
-                string thumb = Directory.GetFiles(cache).Except(before).Single();
+                Assert.True(new ImageCreateService().CreateImgThumbnail(Pnm("img.pnm", c.Item1, c.Item2, c.Item3), thumb));
                 using (var bitmap = new System.Drawing.Bitmap(thumb))
                 {
                     Assert.Equal(new[] { c.Item4, c.Item5 }, new[] { bitmap.Width, bitmap.Height });
@@ -256,9 +263,9 @@ namespace DALVABEX.Tests
             var symbols = new[] { Line(1), Line(2) };
             IRasterLayer layer = new RasterLayerClass();
             layer.CreateFromFilePath(Pnm("band.pgm", 1, 50, 10));
-            service.CreateClassBreaksRender(layer, new Dictionary<double, ISymbol> { { 60, symbols[0] }, { 206, symbols[1] } }, new List<string> { "low", "high" });
+            service.CreateClassBreaksRender(layer, new Dictionary<double, ISymbol> { { 60, symbols[0] }, { 200, symbols[1] } }, new List<string> { "low", "high" });
             var breaks = (IRasterClassifyColorRampRenderer)layer.Renderer;
-            Assert.Equal(new object[] { 2, 60.0, 206.0, symbols[1], "high", "high" }, new object[] { breaks.ClassCount, breaks.Break[0], breaks.Break[1], breaks.Symbol[1], breaks.Label[1], breaks.Description[1] });
+            Assert.Equal(new object[] { 2, 10.0, 60.0, 200.0, symbols[1], "high", "high" }, new object[] { breaks.ClassCount, breaks.Break[0], breaks.Break[1], breaks.Break[2], breaks.Symbol[1], breaks.Label[1], breaks.Description[1] });
             Assert.Same(layer.Raster, ((IRasterRenderer)breaks).Raster);
 
             service.CreateUniqueRender(layer, new Dictionary<double, ISymbol> { { 0, symbols[0] }, { 4, symbols[1] } }, new List<string> { "none", "four" });

@@ -31,11 +31,8 @@ namespace DALVABEX.Service.Service.DataService
             string shpDirPath = Path.GetDirectoryName(shpPath);
             string shpName = Path.GetFileNameWithoutExtension(shpPath);
             IWorkspaceFactory workspaceFactory = new ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass();
-            // The shapefile workspace is created as a folder named after the shapefile, inside the
-            // folder of shpPath.
-            IWorkspaceName workspaceName = workspaceFactory.Create(shpDirPath, shpName, null, 0);
-            IName name = (IName)workspaceName;
-            IWorkspace shpWorkSpace = (IWorkspace)name.Open();
+            // The shapefile workspace is the folder of shpPath, so the shapefile lands at shpPath.
+            IWorkspace shpWorkSpace = workspaceFactory.OpenFromFile(shpDirPath, 0);
             return CreateFeatureClasss(spatialReference, geometryType, fieldsDic, shpName, shpWorkSpace);
            
         }

@@ -73,7 +73,7 @@ namespace DALVABEX.Service.Service.DataService
             }
             IPropertySet outSet = new PropertySetClass();
             outSet.SetProperty("SERVER", server);
-            outSet.SetProperty("INSTANCE", instance);
+            outSet.SetProperty("INSTANCE", instance + server);
             outSet.SetProperty("USER", userName);
             outSet.SetProperty("PASSWORD", psw);
             // Always connects to the default version, whatever the database holds.

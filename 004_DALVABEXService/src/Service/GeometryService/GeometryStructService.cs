@@ -102,8 +102,8 @@ namespace DALVABEX.Service.Service.GeometryService
             OSGeo.OGR.Ogr.RegisterAll();
             Gdal.SetConfigOption("GDAL_FILENAME_IS_UTF8", "YES");
             Gdal.SetConfigOption("SHAPE_ENCODING", "");
-            // The shapefile is opened with update access 1, though it is only read.
-            DataSource ds = OSGeo.OGR.Ogr.Open(shpPath, 1);
+            // The shapefile is only read, so it is opened read-only.
+            DataSource ds = OSGeo.OGR.Ogr.Open(shpPath, 0);
             Layer layer = ds.GetLayerByIndex(0);
             wkbGeometryType geoType = layer.GetGeomType();
             switch (geoType)
@@ -146,9 +146,10 @@ namespace DALVABEX.Service.Service.GeometryService
             while (feature != null)
             {
                 List<double[]> pointList = new List<double[]>();
-                // Only the boundary is read, so a polygon yields its outline ring; a polygon with
-                // holes gives a multi-part boundary whose top level has no points.
-                Geometry geo1 = feature.GetGeometryRef().GetBoundary();
+                // A point or line yields its own points, a polygon its outer ring; a multi-part
+                // shape yields its first part.
+                Geometry geo1 = feature.GetGeometryRef();
+                while (geo1.GetGeometryCount() > 0) geo1 = geo1.GetGeometryRef(0);
                 for (int j = 0; j < geo1.GetPointCount(); j++)
                 {
                     double[] pointArr = new double[2];

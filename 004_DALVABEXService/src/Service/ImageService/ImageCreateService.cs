@@ -11,8 +11,7 @@ using System.Drawing.Imaging;
 namespace DALVABEX.Service.Service.ImageService
 {
     /// <summary>
-    /// Writes a JPEG thumbnail, at most 800 pixels on its longer side, into the Cache folder under
-    /// the application base directory.
+    /// Writes a JPEG thumbnail, at most 800 pixels on its longer side, to the given thumbnail path.
     /// </summary>
     public class ImageCreateService : IImageCreateService
     {
@@ -48,8 +47,8 @@ namespace DALVABEX.Service.Service.ImageService
             Bitmap img = new Bitmap(newSizeX, newSizeY, PixelFormat.Format32bppRgb);
 
             string resutPath = "";
-            //灰度图
-            if (imgDataset.RasterCount == 1)
+            //灰度图 (one band, or two such as grey and alpha)
+            if (imgDataset.RasterCount < 3)
             {
                 // GDAL resamples the whole band into the thumbnail size while reading, so pixel
                 // (i,j) sits at index i + j*newSizeX.
@@ -99,8 +98,7 @@ namespace DALVABEX.Service.Service.ImageService
             }
             else
             { //NOTE:栅格图像的强化效果,通过提取栅格数据像素值将栅格图像的每个波段的像素值统计到img对象中
-                // With more than one band, bands 1, 2 and 3 become red, green and blue; a dataset
-                // with only two bands fails on GetRasterBand(3).
+                // With three bands or more, bands 1, 2 and 3 become red, green and blue.
                 int[] pBR = new int[newSizeX * newSizeY];
                 Band imgBand1 = imgDataset.GetRasterBand(1);
                 imgBand1.ReadRaster(0, 0, imgDataset.RasterXSize, imgDataset.RasterYSize, pBR, newSizeX, newSizeY, 0, 0);
@@ -171,9 +169,7 @@ namespace DALVABEX.Service.Service.ImageService
                 imgBand2 = null;
                 imgBand3 = null;
             }
-            // The thumbnail gets a new GUID name in the Cache folder; thumbnailPath is not used,
-            // and the Cache folder must already exist.
-            resutPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache", Guid.NewGuid().ToString() + ".jpg");
+            resutPath = thumbnailPath;
             img.Save(resutPath, ImageFormat.Jpeg);
             imgDataset.Dispose();
             img.Dispose();

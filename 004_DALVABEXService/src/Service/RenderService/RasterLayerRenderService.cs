@@ -41,12 +41,13 @@ namespace DALVABEX.Service.Service.RenderService
             renderer.ClassCount = symbols.Count;
 
             // The first Update builds the classes from the raster and ClassCount; the loop then
-            // overwrites each one, and the second Update applies those values.
+            // overwrites each one, and the second Update applies those values. Break 0 is the
+            // minimum, so class i ends at break i + 1.
             rendererProp.Update();
             for (int i = 0; i < symbols.Count; i++)
             {
                 renderer.Symbol[i] = symbols.ElementAt(i).Value;
-                renderer.Break[i] = symbols.ElementAt(i).Key;
+                renderer.Break[i + 1] = symbols.ElementAt(i).Key;
                 renderer.Label[i] = labels[i];
                 renderer.Description[i] = labels[i];
             }

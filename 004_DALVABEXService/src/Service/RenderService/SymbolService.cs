@@ -91,6 +91,7 @@ namespace DALVABEX.Service.Service.RenderService
                 }
                 styleItem = itemEnum.Next();
             }
+            styleStorage.RemoveFile(stylePath);
             styleGallery = null;
             styleStorage = null;
             styleItem=null;
