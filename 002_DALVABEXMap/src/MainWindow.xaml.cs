@@ -152,6 +152,7 @@ namespace DALVABEX.Map
                 {
                     _closeStoryboard.Completed += (o, l) =>
                     {
+                        _notifyIcon.Visible = false;
                         _isClosed = true;
                         Environment.Exit(0);
                     };
@@ -482,7 +483,7 @@ namespace DALVABEX.Map
             foreach (DownloadFile df in Files)
             {
                 // Only .zip, .hdf, .tgz, .tif and .gz map to an icon path. .gz shares zip.png and
-                // .tif uses bmp.png.
+                // .tif uses bmp.png; any other file is listed without an icon.
                 df.IconSource = GetFileIcon(System.IO.Path.GetExtension(df.FileName));
                 // Each resumed file gets its own DownloadControl instance.
                 df.Status = 2;
@@ -506,6 +507,7 @@ namespace DALVABEX.Map
                 case ".gz": strDir = string.Format("{0}Images\\FileIcon\\zip.png", AppDomain.CurrentDomain.BaseDirectory); break;
                 default: break;
             }
+            if (strDir.Length == 0) return null;
             BitmapImage image = new BitmapImage(new Uri(strDir));
             return image;
         }
@@ -517,16 +519,15 @@ namespace DALVABEX.Map
             // changed on the dispatcher thread, hence Invoke.
             DateText.Dispatcher.Invoke(new Action(() =>
             {
-                // Year 1 means _sysDateTime is still default. It is seeded from the system clock
-                // once, and after that it moves forward one second per tick without reading the
-                // clock again.
+                // Year 1 means _sysDateTime is still default. Every tick reads the system clock, so
+                // the shown time neither drifts nor misses a clock change.
                 if (_sysDateTime.Year == 1)
                 {
                     _sysDateTime = DateTime.Now;
                 }
                 else
                 {
-                    _sysDateTime = _sysDateTime.AddSeconds(1);
+                    _sysDateTime = DateTime.Now;
                 }
                 DateText.Text = _sysDateTime.ToLongTimeString();
             }));
@@ -692,13 +693,14 @@ namespace DALVABEX.Map
         private Polygon CreatePolygon(List<double[]> pts)
         {
             ESRI.ArcGIS.Client.Geometry.PointCollection ptsCollection = new ESRI.ArcGIS.Client.Geometry.PointCollection();
-            // Only the first pair picks the code given to every point. The Polygon itself is
-            // always tagged 4326.
-            int spatialReference = pts[0][0] > 180 || pts[0][0] < -180 ? 4326 : 3857; //根据第一个坐标的取值范围确定坐标系编码
+            // Only the first pair picks the code for every point: beyond ±180 it is Web Mercator
+            // metres, else degrees. Degrees are projected to metres, the map's own units, so the
+            // points and the Polygon are tagged 3857.
+            int spatialReference = pts[0][0] > 180 || pts[0][0] < -180 ? 3857 : 4326; //根据第一个坐标的取值范围确定坐标系编码
             for (int i = 0; i < pts.Count; i++)
             {
-                double[] pt = pts[i];
-                ptsCollection.Add(new MapPoint() { X = pt[0], Y = pt[1], SpatialReference = new SpatialReference(spatialReference) });
+                double[] pt = spatialReference == 4326 ? LonLatToXY(pts[i][0], pts[i][1]) : pts[i];
+                ptsCollection.Add(new MapPoint() { X = pt[0], Y = pt[1], SpatialReference = new SpatialReference(3857) });
             }
             //闭合坐标对
             ptsCollection.Add(ptsCollection[0]);
@@ -706,7 +708,7 @@ namespace DALVABEX.Map
             System.Collections.ObjectModel.ObservableCollection<ESRI.ArcGIS.Client.Geometry.PointCollection> pointCollect = new System.Collections.ObjectModel.ObservableCollection<ESRI.ArcGIS.Client.Geometry.PointCollection>();
             pointCollect.Add(ptsCollection);
 
-            Polygon polygon = new Polygon() {Rings = pointCollect, SpatialReference = new SpatialReference(4326) };
+            Polygon polygon = new Polygon() {Rings = pointCollect, SpatialReference = new SpatialReference(3857) };
             return polygon;
         }
 
@@ -755,6 +757,14 @@ namespace DALVABEX.Map
             double lat = (y / 20037508.34) * 180;
             lat = (180 / Math.PI) * (2 * Math.Atan(Math.Exp(lat * Math.PI / 180)) - Math.PI / 2);
             return new double[] { lon, lat };
+        }
+
+        private double[] LonLatToXY(double lon, double lat)
+        {
+            // Forward Web Mercator, the inverse of XYToLonLat.
+            double x = (lon / 180) * 20037508.34;
+            double y = Math.Log(Math.Tan((90 + lat) * Math.PI / 360)) * (180 / Math.PI);
+            return new double[] { x, (y / 180) * 20037508.34 };
         }
         #endregion
     }

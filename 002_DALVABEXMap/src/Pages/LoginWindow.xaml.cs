@@ -44,7 +44,8 @@ namespace DALVABEX.Map.Pages
         /// </summary>
         private void Window_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return)
+            // While a sign-in runs the login button is disabled, and Enter starts none either.
+            if (e.Key == Key.Return && LoginBtn.IsEnabled)
                 this.Login_Click(null, null);
         }
 
@@ -81,6 +82,9 @@ namespace DALVABEX.Map.Pages
                 Login();
             }).ContinueWith(x =>
             {
+                // A sign-in that throws, as on a network failure, ends like a failed one.
+                if (x.IsFaulted)
+                    this.Dispatcher.Invoke(() => { ShowProgressBar(false); MessageBox.Show("登录失败，您也可以不输入账号密码直接匿名登录"); });
                 x.Dispose();
             });
         }
@@ -141,7 +145,12 @@ namespace DALVABEX.Map.Pages
                   {
                       ValidateImg.Source = new BitmapImage(new Uri(img));
                   }));
-              }).ContinueWith(x => x.Dispose());
+              }).ContinueWith(x =>
+              {
+                  if (x.IsFaulted)
+                      this.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("验证码获取失败")));
+                  x.Dispose();
+              });
         }
         /// <summary>
         /// 校验验证码
