@@ -697,9 +697,10 @@ namespace DALVABEX.Map
             // metres, else degrees. Degrees are projected to metres, the map's own units, so the
             // points and the Polygon are tagged 3857.
             int spatialReference = pts[0][0] > 180 || pts[0][0] < -180 ? 3857 : 4326; //根据第一个坐标的取值范围确定坐标系编码
+            var coordConvert = new DALVABEX.Service.Service.CoordService.CoordConvertService();
             for (int i = 0; i < pts.Count; i++)
             {
-                double[] pt = spatialReference == 4326 ? LonLatToXY(pts[i][0], pts[i][1]) : pts[i];
+                double[] pt = spatialReference == 4326 ? coordConvert.LonLatToXY(pts[i][0], pts[i][1]) : pts[i];
                 ptsCollection.Add(new MapPoint() { X = pt[0], Y = pt[1], SpatialReference = new SpatialReference(3857) });
             }
             //闭合坐标对
@@ -757,14 +758,6 @@ namespace DALVABEX.Map
             double lat = (y / 20037508.34) * 180;
             lat = (180 / Math.PI) * (2 * Math.Atan(Math.Exp(lat * Math.PI / 180)) - Math.PI / 2);
             return new double[] { lon, lat };
-        }
-
-        private double[] LonLatToXY(double lon, double lat)
-        {
-            // Forward Web Mercator, the inverse of XYToLonLat.
-            double x = (lon / 180) * 20037508.34;
-            double y = Math.Log(Math.Tan((90 + lat) * Math.PI / 360)) * (180 / Math.PI);
-            return new double[] { x, (y / 180) * 20037508.34 };
         }
         #endregion
     }

@@ -127,6 +127,13 @@ namespace DALVABEX.Tests
             long before = connected();
             for (int i = 0; i < 5; i++) Assert.True(service.Add(new GSUser { UserName = "fay" + i }, "Id"));
             Assert.True(connected() - before < 2);
+
+            // a server that refuses the account fails each statement
+            new SqliteService().ExcuteSql(new SqliteService().GetConn(), "update SysConfig set Psw='wrong' where Type='MYSQL'");
+            Assert.False(service.ExcuteSQL("select 1"));
+            Assert.False(service.Add(new GSUser { UserName = "gus" }, "Id"));
+            Assert.False(service.Update(bob, "Id", bob.Id.ToString()));
+            Assert.False(service.AddItems(new[] { new GSUser { UserName = "hal" } }.ToList(), "Id"));
         }
 
         [Fact]
@@ -137,6 +144,9 @@ namespace DALVABEX.Tests
             Assert.Null(service.QuerySQL("select 1"));
             Assert.Null(service.QueryList<SysConfig>("select 1"));
             Assert.False(service.ExcuteSql("select 1"));
+            Assert.False(service.AddItem(new GSUser(), "Id"));
+            Assert.False(service.AddItems(new List<GSUser> { new GSUser() }, "Id"));
+            Assert.False(service.UpdateItem(new GSUser(), "Id", "1"));
             var repository = new MsSQLExcuteRepository();
             Assert.Null(repository.ExcuteQuerySQL(null, null, "select 1"));
             Assert.Null(repository.ExcuteQuerySQL<SysConfig>(null, null, "select 1"));

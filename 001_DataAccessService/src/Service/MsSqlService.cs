@@ -210,6 +210,8 @@ namespace DataAccessService.Service
         public bool AddItem<T>(T item, string idField)
         {
             SqlConnection conn = GetConn();
+            if (conn == null)
+                return false;
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             string sql = GetInsertSql(item, idField, tableColumns); ;
             bool success = excuteRepository.ExcuteSQL(conn, sql);
@@ -227,6 +229,8 @@ namespace DataAccessService.Service
         public bool AddItems<T>(List<T> items, string idField)
         {
             SqlConnection conn = GetConn();
+            if (conn == null)
+                return false;
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             StringBuilder sb = new StringBuilder();
 
@@ -253,7 +257,8 @@ namespace DataAccessService.Service
         public bool UpdateItem<T>(T item, string idField, string id)
         {
             SqlConnection conn = GetConn();
-
+            if (conn == null)
+                return false;
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             var sql = GetUpdateSql(item, idField, id, tableColumns);
 

@@ -37,7 +37,8 @@ namespace DataAccessService.Service
         {
             MySqlConnection conn = GetConn();
             bool success = mySQLExcuteRepository.ExcuteSQL(conn, sql);
-            conn.Close();
+            if (conn != null)
+                conn.Close();
             return success;
         }
 
@@ -51,7 +52,8 @@ namespace DataAccessService.Service
         {
             MySqlConnection conn = GetConn();
             DataSet ds = mySQLExcuteRepository.ExcuteQuerySQL(conn, sql);
-            conn.Close();
+            if (conn != null)
+                conn.Close();
             var list = mySQLExcuteRepository.ConvertToEntity<T>(ds);
             if (list.Any())
             {
@@ -74,7 +76,8 @@ namespace DataAccessService.Service
             MySqlConnection conn = GetConn();
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             string sql = mySQLExcuteRepository.GetInsertSql(item, field, tableColumns);
-            conn.Close();
+            if (conn != null)
+                conn.Close();
 
             return ExcuteSQL(sql);
         }
@@ -94,13 +97,16 @@ namespace DataAccessService.Service
             string sql = mySQLExcuteRepository.GetUpdateSql(item, field, id, tableColumns);
 
             bool success = mySQLExcuteRepository.ExcuteSQL(conn, sql, new MySqlParameter("@id", id));
-            conn.Close();
+            if (conn != null)
+                conn.Close();
             return success;
         }
 
         public bool AddItems<T>(List<T> items, string idField)
         {
             MySqlConnection conn = GetConn();
+            if (conn == null)
+                return false;
             using (var tran = conn.BeginTransaction())
             {
                 foreach (var item in items)
