@@ -519,16 +519,9 @@ namespace DALVABEX.Map
             // changed on the dispatcher thread, hence Invoke.
             DateText.Dispatcher.Invoke(new Action(() =>
             {
-                // Year 1 means _sysDateTime is still default. Every tick reads the system clock, so
-                // the shown time neither drifts nor misses a clock change.
-                if (_sysDateTime.Year == 1)
-                {
-                    _sysDateTime = DateTime.Now;
-                }
-                else
-                {
-                    _sysDateTime = DateTime.Now;
-                }
+                // Every tick reads the system clock, so the shown time neither drifts nor misses a
+                // clock change.
+                _sysDateTime = DateTime.Now;
                 DateText.Text = _sysDateTime.ToLongTimeString();
             }));
         }

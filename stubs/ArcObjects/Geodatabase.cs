@@ -343,10 +343,12 @@ namespace ESRI.ArcGIS.DataSourcesGDB
     {
         public override IWorkspace Open(IPropertySet connection, int hWnd)
         {
-            string instance = (connection.GetProperty("INSTANCE") as string ?? "").ToLowerInvariant();
-            if (!instance.StartsWith("sde:postgresql:") || instance.Length == "sde:postgresql:".Length)
+            const string prefix = "sde:postgresql:";
+            string instance = connection.GetProperty("INSTANCE") as string ?? "";
+            string host = instance.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? instance.Substring(prefix.Length) : "";
+            if (host.Length == 0)
                 throw new System.Runtime.InteropServices.COMException("server unreachable: " + instance);
-            string pg = string.Format("PG:host='{0}' dbname='{1}' user='{2}' password='{3}'", ((string)connection.GetProperty("INSTANCE")).Substring("sde:postgresql:".Length),
+            string pg = string.Format("PG:host='{0}' dbname='{1}' user='{2}' password='{3}'", host,
                 connection.GetProperty("DATABASE"), connection.GetProperty("USER"), connection.GetProperty("PASSWORD"));
             return new OgrWorkspace(pg, true);
         }

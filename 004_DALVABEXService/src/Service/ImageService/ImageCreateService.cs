@@ -46,7 +46,6 @@ namespace DALVABEX.Service.Service.ImageService
 
             Bitmap img = new Bitmap(newSizeX, newSizeY, PixelFormat.Format32bppRgb);
 
-            string resutPath = "";
             //灰度图 (one band, or two such as grey and alpha)
             if (imgDataset.RasterCount < 3)
             {
@@ -169,8 +168,7 @@ namespace DALVABEX.Service.Service.ImageService
                 imgBand2 = null;
                 imgBand3 = null;
             }
-            resutPath = thumbnailPath;
-            img.Save(resutPath, ImageFormat.Jpeg);
+            img.Save(thumbnailPath, ImageFormat.Jpeg);
             imgDataset.Dispose();
             img.Dispose();
             imgDataset = null;
