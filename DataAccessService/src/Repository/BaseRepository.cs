@@ -64,10 +64,10 @@ namespace DataAccessService.Repository
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="item"></param>
-        /// <param name="idFiled"></param>
+        /// <param name="idField"></param>
         /// <param name="tableColumns"></param>
         /// <returns></returns>
-        public string GetInsertSql<T>(T item, string idFiled, List<string> tableColumns)
+        public string GetInsertSql<T>(T item, string idField, List<string> tableColumns)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("insert into ");
@@ -80,7 +80,7 @@ namespace DataAccessService.Repository
             string updateValue = string.Empty;
             foreach (PropertyInfo pi in PropertyInfos)
             {
-                if (!string.IsNullOrEmpty(idFiled) && pi.Name.ToLower() == idFiled.ToLower())
+                if (!string.IsNullOrEmpty(idField) && pi.Name.ToLower() == idField.ToLower())
                 {
                     continue;
                 }
@@ -126,8 +126,7 @@ namespace DataAccessService.Repository
             sb.Append(updateValue);
             sb.Append(")");
 
-            var sql = sb.ToString();
-            return sql;
+            return sb.ToString();
         }
 
         public string GetUpdateSql<T>(T item, string idField, string id, List<string> tableColumns)
@@ -174,7 +173,7 @@ namespace DataAccessService.Repository
                 }
             }
             string sql = sb.ToString().Substring(0, sb.ToString().Length - 1);
-            sql += string.Format(" where " + idField + "=@id");
+            sql += string.Format(" where {0}=@id", idField);
             return sql;
         }
     }

@@ -9,7 +9,7 @@ namespace DataAccessService.Repository
     public class MsSQLEntityRepository
     {
 
-        public string GetInsertSql<T>(T item, string idFiled, List<string> tableColumns)
+        public string GetInsertSql<T>(T item, string idField, List<string> tableColumns)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("insert into ");
@@ -22,7 +22,7 @@ namespace DataAccessService.Repository
             string updateValue = string.Empty;
             foreach (System.Reflection.PropertyInfo pi in PropertyInfos)
             {
-                if (pi.Name.ToLower() == idFiled.ToLower())
+                if (pi.Name.ToLower() == idField.ToLower())
                 {
                     continue;
                 }
@@ -67,8 +67,7 @@ namespace DataAccessService.Repository
             sb.Append(updateValue);
             sb.Append(")");
 
-            var sql = sb.ToString();
-            return sql;
+            return sb.ToString();
         }
 
         public string GetUpdateSql<T>(T item, string idField, string id, List<string> tableColumns)
@@ -115,7 +114,7 @@ namespace DataAccessService.Repository
                 }
             }
             string sql = sb.ToString().Substring(0, sb.ToString().Length - 1);
-            sql += string.Format(" where " + idField + "=@id");
+            sql += string.Format(" where {0}=@id", idField);
             return sql;
         }
     }

@@ -15,7 +15,7 @@ namespace DataAccessService.Repository
                 SqlCommand sqlComm = new SqlCommand(sql, conn);
                 sqlComm.Parameters.AddRange(parameters);
                 sqlComm.CommandTimeout = 60;
-                int count = sqlComm.ExecuteNonQuery();
+                sqlComm.ExecuteNonQuery();
                 return true;
 
             }
@@ -89,7 +89,7 @@ namespace DataAccessService.Repository
                 SqlCommand sqlComm = new SqlCommand(sql, conn,tran);
                 sqlComm.Parameters.AddRange(parameters);
              
-                int count = sqlComm.ExecuteNonQuery();
+                sqlComm.ExecuteNonQuery();
             
                 return true;
 

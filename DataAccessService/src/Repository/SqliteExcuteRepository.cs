@@ -17,7 +17,7 @@ namespace DataAccessService.Repository
                 SQLiteCommand sqlComm = new SQLiteCommand(sql, conn);
                 sqlComm.Parameters.AddRange(parameters);
                
-                int count = sqlComm.ExecuteNonQuery();
+                sqlComm.ExecuteNonQuery();
                 return true;
 
             }
@@ -73,7 +73,7 @@ namespace DataAccessService.Repository
                 SQLiteCommand sqlComm = new SQLiteCommand(sql, conn,tran);
                 sqlComm.Parameters.AddRange(parameters);
 
-                int count = sqlComm.ExecuteNonQuery();
+                sqlComm.ExecuteNonQuery();
               
                 return true;
 

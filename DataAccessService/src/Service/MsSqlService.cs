@@ -26,7 +26,7 @@ namespace DataAccessService.Service
             try
             {
                 ISqliteService sqliteService = new SqliteService();
-                List<DataAccessService.Model.SysConfig> list = sqliteService.GetList<SysConfig>("type=1");
+                List<SysConfig> list = sqliteService.GetList<SysConfig>("type=1");
                 var sys = list.FirstOrDefault();
 
                 var connStr = string.Format("Data Source={0};Initial Catalog={1};User ID={2};Password={3}", sys.Server, sys.DataBase, sys.UserId, sys.Psw);
@@ -52,7 +52,7 @@ namespace DataAccessService.Service
             try
             {
                 ISqliteService sqliteService = new SqliteService();
-                List<DataAccessService.Model.SysConfig> list = sqliteService.GetList<SysConfig>("type=1");
+                List<SysConfig> list = sqliteService.GetList<SysConfig>("type=1");
                 var sys = list.FirstOrDefault();
 
                 var connStr = string.Format("Data Source={0};Initial Catalog={1};User ID={2};Password={3}", sys.Server, "master", sys.UserId, sys.Psw);
@@ -71,7 +71,7 @@ namespace DataAccessService.Service
         public List<string> GetConnectList()
         {
             ISqliteService sqliteService = new SqliteService();
-            List<DataAccessService.Model.SysConfig> list = sqliteService.GetList<SysConfig>("type=1");
+            List<SysConfig> list = sqliteService.GetList<SysConfig>("type=1");
             var sys = list.FirstOrDefault();
 
             var connStr = string.Format("Data Source={0};Initial Catalog={1};User ID={2};Password={3}", sys.Server, "master", sys.UserId, sys.Psw);
@@ -80,7 +80,7 @@ namespace DataAccessService.Service
 
             string sql = "SELECT spid FROM sysprocesses ,sysdatabases WHERE sysprocesses.dbid=sysdatabases.dbid AND sysdatabases.Name=@name";
 
-            List<string> list1 = new List<string>();
+            List<string> spids = new List<string>();
             try
             {
 
@@ -89,7 +89,7 @@ namespace DataAccessService.Service
                 SqlDataReader dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {
-                    list1.Add(dr.GetInt16(0).ToString());
+                    spids.Add(dr.GetInt16(0).ToString());
                 }
                 dr.Close();
             }
@@ -101,7 +101,7 @@ namespace DataAccessService.Service
             {
                 conn.Close();
             }
-            return list1;
+            return spids;
         }
 
         #region 查询操作
@@ -213,7 +213,7 @@ namespace DataAccessService.Service
             if (conn == null)
                 return false;
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
-            string sql = GetInsertSql(item, idField, tableColumns); ;
+            string sql = GetInsertSql(item, idField, tableColumns);
             bool success = excuteRepository.ExcuteSQL(conn, sql);
             if (conn != null)
                 conn.Close();
@@ -295,8 +295,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, tran, typeof(T).Name);
             string sql = GetInsertSql(item, idField, tableColumns);
 
-            bool success = excuteRepository.ExcuteSQL(conn, tran, sql);
-            return success;
+            return excuteRepository.ExcuteSQL(conn, tran, sql);
         }
 
         /// <summary>
@@ -306,8 +305,7 @@ namespace DataAccessService.Service
         public bool DeleteItem(SqlConnection conn, SqlTransaction tran, string tableName, string idField, string id)
         {
             string sql = string.Format("delete from {0} where {1}=@id", tableName, idField);
-            bool success = excuteRepository.ExcuteSQL(conn, tran, sql, new SqlParameter("@id", id));
-            return success;
+            return excuteRepository.ExcuteSQL(conn, tran, sql, new SqlParameter("@id", id));
         }
 
         /// <summary>
@@ -321,8 +319,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, tran, typeof(T).Name);
             var sql = GetUpdateSql(item, idField, id, tableColumns);
 
-            bool success = excuteRepository.ExcuteSQL(conn, tran, sql, new SqlParameter("@id", id));
-            return success;
+            return excuteRepository.ExcuteSQL(conn, tran, sql, new SqlParameter("@id", id));
         }
 
 
@@ -354,8 +351,7 @@ namespace DataAccessService.Service
 
         public List<T> ConvertDataSetToEntity<T>(DataSet dataSet)
         {
-            var result = excuteRepository.ConvertToEntity<T>(dataSet);
-            return result;
+            return excuteRepository.ConvertToEntity<T>(dataSet);
         }
 
     }

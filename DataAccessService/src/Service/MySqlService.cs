@@ -15,7 +15,7 @@ namespace DataAccessService.Service
 
         public MySqlConnection GetConn()
         {
-            DataAccessService.Repository.MySQL.MySQLConnectRepository repository = new DataAccessService.Repository.MySQL.MySQLConnectRepository();
+            MySQLConnectRepository repository = new MySQLConnectRepository();
             ISqliteService sqliteService = new SqliteService();
             var list = sqliteService.GetList<SysConfig>("type='MYSQL'");
             var sys = list.FirstOrDefault();

@@ -16,8 +16,7 @@ namespace DataAccessService.Service
         public SQLiteConnection GetConn()
         {
             SqliteConnectRepository sqliteConnectRepository = new SqliteConnectRepository();
-            var conn = sqliteConnectRepository.GetConn();
-            return conn;
+            return sqliteConnectRepository.GetConn();
         }
 
 
@@ -92,8 +91,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             string sql = GetInsertSql(item, idField, tableColumns);
 
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql);
-            return success;
+            return sqliteExcuteRepository.ExcuteSQL(conn, tran, sql);
         }
 
         /// <summary>
@@ -103,8 +101,7 @@ namespace DataAccessService.Service
         public bool DeleteItem(SQLiteConnection conn, SQLiteTransaction tran, string tableName, string idField, string id)
         {
             string sql = string.Format("delete from {0} where {1}=@id", tableName, idField);
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql, new SQLiteParameter("@id", id));
-            return success;
+            return sqliteExcuteRepository.ExcuteSQL(conn, tran, sql, new SQLiteParameter("@id", id));
         }
 
         /// <summary>
@@ -119,8 +116,7 @@ namespace DataAccessService.Service
             List<string> tableColumns = GetColumnNames(conn, typeof(T).Name);
             var sql = GetUpdateSql(item, idField, id, tableColumns);
 
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql, new SQLiteParameter("@id", id));
-            return success;
+            return sqliteExcuteRepository.ExcuteSQL(conn, tran, sql, new SQLiteParameter("@id", id));
         }
 
         private List<string> GetColumnNames(SQLiteConnection conn, string tableName)
@@ -157,8 +153,7 @@ namespace DataAccessService.Service
         /// <returns></returns>
         public bool ExcuteSql(SQLiteConnection conn, SQLiteTransaction tran, string sql)
         {
-            bool success = sqliteExcuteRepository.ExcuteSQL(conn, tran, sql);
-            return success;
+            return sqliteExcuteRepository.ExcuteSQL(conn, tran, sql);
         }
     }
 }

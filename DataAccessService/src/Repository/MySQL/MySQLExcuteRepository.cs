@@ -17,7 +17,7 @@ namespace DataAccessService.Repository.MySQL
                 MySqlCommand sqlComm = new MySqlCommand(sql, conn);
                 sqlComm.Parameters.AddRange(parameters);
                 sqlComm.CommandTimeout = 60;
-                int count = sqlComm.ExecuteNonQuery();
+                sqlComm.ExecuteNonQuery();
                 return true;
 
             }
@@ -113,7 +113,7 @@ namespace DataAccessService.Repository.MySQL
             {
                 MySqlCommand sqlComm = new MySqlCommand(sql, conn,tran);
                 sqlComm.Parameters.AddRange(parameters);
-                int count = sqlComm.ExecuteNonQuery();
+                sqlComm.ExecuteNonQuery();
                 return true;
 
             }
