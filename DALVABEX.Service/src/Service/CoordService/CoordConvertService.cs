@@ -28,7 +28,7 @@ namespace DALVABEX.Service.Service.CoordService
             double y = Math.Log(Math.Tan((90 + lat) * Math.PI / 360)) / (Math.PI / 180);
             y = y * 20037508.34 / 180;
 
-            return new double[] { x, y }; ;
+            return new double[] { x, y };
         }
         /// <summary>
         /// X,Y平面坐标转经纬度点

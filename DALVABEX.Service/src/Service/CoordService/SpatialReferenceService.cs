@@ -21,9 +21,7 @@ namespace DALVABEX.Service.Service.CoordService
             ISpatialReferenceFactory pSpatialReferenceFactory = new SpatialReferenceEnvironmentClass();
             // prj is the definition text itself, not a path. Files go through
             // CreateSpatialReferenceFromPrjFile.
-            ISpatialReference pSpatialReference = pSpatialReferenceFactory.CreateESRISpatialReferenceFromPRJ(prj);
-            
-            return pSpatialReference;
+            return pSpatialReferenceFactory.CreateESRISpatialReferenceFromPRJ(prj);
         }
 
         /// <summary>
@@ -35,8 +33,7 @@ namespace DALVABEX.Service.Service.CoordService
         {
             ISpatialReferenceFactory pSpatialReferenceFactory = new SpatialReferenceEnvironmentClass();
             // The enum value, cast to int, is passed to the factory as the coordinate system code.
-            ISpatialReference pSpatialReference = pSpatialReferenceFactory.CreateProjectedCoordinateSystem((int)type);
-            return pSpatialReference;
+            return pSpatialReferenceFactory.CreateProjectedCoordinateSystem((int)type);
         }
 
         /// <summary>
@@ -50,8 +47,7 @@ namespace DALVABEX.Service.Service.CoordService
             ISpatialReferenceFactory pSpatialReferenceFactory = new SpatialReferenceEnvironmentClass();
             // Same as the projected overload: the enum value is passed to the factory as the
             // geographic code.
-            ISpatialReference pSpatialReference = pSpatialReferenceFactory.CreateGeographicCoordinateSystem((int)type);
-            return pSpatialReference;
+            return pSpatialReferenceFactory.CreateGeographicCoordinateSystem((int)type);
         }
         /// <summary>
         /// 根据prj文件创建空间参考
@@ -62,9 +58,7 @@ namespace DALVABEX.Service.Service.CoordService
         {
             ISpatialReferenceFactory pSpatialReferenceFactory = new SpatialReferenceEnvironmentClass();
             // The factory reads the definition from the file at this path.
-            ISpatialReference pSpatialReference = pSpatialReferenceFactory.CreateESRISpatialReferenceFromPRJFile(prjFilePath);
-
-            return pSpatialReference;
+            return pSpatialReferenceFactory.CreateESRISpatialReferenceFromPRJFile(prjFilePath);
         }
 
         #endregion

@@ -23,7 +23,7 @@ namespace DALVABEX.Service.Service.DataService
             IWorkspaceName workspaceName = workspaceFactory.Create("", classId, null, 0);
             IName name = (IName)workspaceName;
             IWorkspace memoryWorkSpace = (IWorkspace)name.Open();
-            return CreateFeatureClasss(spatialReference, geometryType, fieldsDic, classId, memoryWorkSpace);
+            return CreateFeatureClass(spatialReference, geometryType, fieldsDic, classId, memoryWorkSpace);
         }
 
         public IFeatureClass CreateShpFeatureClass(ISpatialReference spatialReference, esriGeometryType geometryType, Dictionary<string, esriFieldType> fieldsDic,string shpPath)
@@ -33,7 +33,7 @@ namespace DALVABEX.Service.Service.DataService
             IWorkspaceFactory workspaceFactory = new ESRI.ArcGIS.DataSourcesFile.ShapefileWorkspaceFactoryClass();
             // The shapefile workspace is the folder of shpPath, so the shapefile lands at shpPath.
             IWorkspace shpWorkSpace = workspaceFactory.OpenFromFile(shpDirPath, 0);
-            return CreateFeatureClasss(spatialReference, geometryType, fieldsDic, shpName, shpWorkSpace);
+            return CreateFeatureClass(spatialReference, geometryType, fieldsDic, shpName, shpWorkSpace);
            
         }
 
@@ -41,7 +41,7 @@ namespace DALVABEX.Service.Service.DataService
         /// No ObjectID field is added here; the workspace is left to add one. A duplicate field
         /// name in fieldsDic is not checked.
         /// </summary>
-        private IFeatureClass CreateFeatureClasss(ISpatialReference spatialReference, esriGeometryType geometryType, Dictionary<string, esriFieldType> fieldsDic,string name,IWorkspace workspace)
+        private IFeatureClass CreateFeatureClass(ISpatialReference spatialReference, esriGeometryType geometryType, Dictionary<string, esriFieldType> fieldsDic,string name,IWorkspace workspace)
         {
             IFields fields = new FieldsClass();
             IFieldsEdit fieldsEdit = (IFieldsEdit)fields;
@@ -54,8 +54,8 @@ namespace DALVABEX.Service.Service.DataService
                 fieldsEdit.AddField(field);
             }
 
-            IGeometryDef geometryDefEdit = new GeometryDefClass();
-            IGeometryDefEdit pGeometryDefEdit = (IGeometryDefEdit)geometryDefEdit;
+            IGeometryDef geometryDef = new GeometryDefClass();
+            IGeometryDefEdit pGeometryDefEdit = (IGeometryDefEdit)geometryDef;
             // GridCount 1 sets up a single spatial index grid; there is no M or Z, so z-aware
             // input geometries are not accepted.
             pGeometryDefEdit.AvgNumPoints_2 = 5;
@@ -66,18 +66,17 @@ namespace DALVABEX.Service.Service.DataService
             pGeometryDefEdit.SpatialReference_2 = spatialReference;
 
             IField geometryField = new FieldClass();
-            IFieldEdit fieldEdit1 = (IFieldEdit)geometryField;
-            fieldEdit1.Name_2 = "SHAPE";
-            fieldEdit1.Type_2 = esriFieldType.esriFieldTypeGeometry;
-            fieldEdit1.GeometryDef_2 = pGeometryDefEdit;
-            fieldEdit1.IsNullable_2 = true;
-            fieldEdit1.Required_2 = true;
+            IFieldEdit geometryFieldEdit = (IFieldEdit)geometryField;
+            geometryFieldEdit.Name_2 = "SHAPE";
+            geometryFieldEdit.Type_2 = esriFieldType.esriFieldTypeGeometry;
+            geometryFieldEdit.GeometryDef_2 = pGeometryDefEdit;
+            geometryFieldEdit.IsNullable_2 = true;
+            geometryFieldEdit.Required_2 = true;
             fieldsEdit.AddField(geometryField);
 
             IFeatureWorkspace featureWorkspace = (IFeatureWorkspace)workspace;
             // "SHAPE" here must match the geometry field name above.
-            IFeatureClass memoryFeatureClass = featureWorkspace.CreateFeatureClass(name, fields, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
-            return memoryFeatureClass;
+            return featureWorkspace.CreateFeatureClass(name, fields, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
         }
     }
 }

@@ -31,8 +31,7 @@ namespace DALVABEX.Service.Service.DataService
             IWorkspace workSpace = workspaceFactory.OpenFromFile(gdbPath, 0);
       
             IFeatureClass featureClass = GetFeatureClass(workSpace, layerName);
-            IFeatureLayer featLayer = CreateFeatureLayer(featureClass, layerName);
-            return featLayer;
+            return CreateFeatureLayer(featureClass, layerName);
 
         }
 
@@ -42,8 +41,7 @@ namespace DALVABEX.Service.Service.DataService
             IWorkspace workSpace = workspaceFactory.OpenFromFile(mdbPath, 0);
 
             IFeatureClass featureClass = GetFeatureClass(workSpace, layerName);
-            IFeatureLayer featLayer = CreateFeatureLayer(featureClass, layerName);
-            return featLayer;
+            return CreateFeatureLayer(featureClass, layerName);
 
         }
 
@@ -82,8 +80,7 @@ namespace DALVABEX.Service.Service.DataService
             SdeWorkspaceFactory sdeworkspaceFactory = new SdeWorkspaceFactoryClass();
             IWorkspace workSpace = sdeworkspaceFactory.Open(outSet, 0);
             IFeatureClass featureClass = GetFeatureClass(workSpace, layerName);
-            IFeatureLayer featLayer = CreateFeatureLayer(featureClass, layerName);
-            return featLayer;
+            return CreateFeatureLayer(featureClass, layerName);
         }
 
         /// <summary>
@@ -98,8 +95,7 @@ namespace DALVABEX.Service.Service.DataService
             IWorkspaceFactory workspaceFactory = new ShapefileWorkspaceFactoryClass();
             IWorkspace workSpace = workspaceFactory.OpenFromFile(dir, 0);
             IFeatureClass featureClass = GetFeatureClass(workSpace, name);
-            IFeatureLayer featLayer = CreateFeatureLayer(featureClass, name);
-            return featLayer;
+            return CreateFeatureLayer(featureClass, name);
         }
 
         /// <summary>
@@ -113,8 +109,7 @@ namespace DALVABEX.Service.Service.DataService
             // A workspace without IFeatureWorkspace becomes null here, and the next line then
             // throws NullReferenceException.
             IFeatureWorkspace featureWorkspace = workspace as IFeatureWorkspace;
-            IFeatureClass featureClass = featureWorkspace.OpenFeatureClass(featureClassName);
-            return featureClass;
+            return featureWorkspace.OpenFeatureClass(featureClassName);
         }
 
         /// <summary>

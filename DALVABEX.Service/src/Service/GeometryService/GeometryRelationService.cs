@@ -35,8 +35,7 @@ namespace DALVABEX.Service.Service.GeometryService
         public double GetMinDistance(IGeometry geometryA, IGeometry geometryB)
         {
             IProximityOperator proximityOperator = geometryA as IProximityOperator;
-            double dis=proximityOperator.ReturnDistance(geometryB);
-            return dis;
+            return proximityOperator.ReturnDistance(geometryB);
         }
     }
 }

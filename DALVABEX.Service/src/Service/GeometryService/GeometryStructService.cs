@@ -1,5 +1,4 @@
 using DALVABEX.Service.IService.IGeometryService;
-using DALVABEX.Service.Service.CoordService;
 using ESRI.ArcGIS.Geometry;
 using OSGeo.GDAL;
 using OSGeo.OGR;
@@ -97,13 +96,13 @@ namespace DALVABEX.Service.Service.GeometryService
         /// </summary>
         public List<List<double[]>> GetShpPoints(string shpPath,out string type)
         {
-            List<List<double[]>> resultGeometryB = new List<List<double[]>>();
+            List<List<double[]>> features = new List<List<double[]>>();
             type="";
-            OSGeo.OGR.Ogr.RegisterAll();
+            Ogr.RegisterAll();
             Gdal.SetConfigOption("GDAL_FILENAME_IS_UTF8", "YES");
             Gdal.SetConfigOption("SHAPE_ENCODING", "");
             // The shapefile is only read, so it is opened read-only.
-            DataSource ds = OSGeo.OGR.Ogr.Open(shpPath, 0);
+            DataSource ds = Ogr.Open(shpPath, 0);
             Layer layer = ds.GetLayerByIndex(0);
             wkbGeometryType geoType = layer.GetGeomType();
             switch (geoType)
@@ -141,22 +140,21 @@ namespace DALVABEX.Service.Service.GeometryService
                     break;
             }
             layer.ResetReading();
-            DALVABEX.Service.Service.CoordService.CoordConvertService coordConvertService = new DALVABEX.Service.Service.CoordService.CoordConvertService();
             Feature feature = layer.GetNextFeature();
             while (feature != null)
             {
                 List<double[]> pointList = new List<double[]>();
                 // A point or line yields its own points, a polygon its outer ring; a multi-part
                 // shape yields its first part.
-                Geometry geo1 = feature.GetGeometryRef();
-                while (geo1.GetGeometryCount() > 0) geo1 = geo1.GetGeometryRef(0);
-                for (int j = 0; j < geo1.GetPointCount(); j++)
+                Geometry geometry = feature.GetGeometryRef();
+                while (geometry.GetGeometryCount() > 0) geometry = geometry.GetGeometryRef(0);
+                for (int j = 0; j < geometry.GetPointCount(); j++)
                 {
                     double[] pointArr = new double[2];
-                    geo1.GetPoint(j,pointArr);
+                    geometry.GetPoint(j,pointArr);
                     pointList.Add(pointArr);
                 }
-                resultGeometryB.Add(pointList);
+                features.Add(pointList);
                 feature.Dispose();
                 feature = layer.GetNextFeature();
             }
@@ -164,7 +162,7 @@ namespace DALVABEX.Service.Service.GeometryService
             layer.Dispose();
             ds = null;
             layer = null;
-            return resultGeometryB;
+            return features;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace DALVABEX.Service.Service.ImageService
             // GetShpPoints, which sets YES.
             Gdal.SetConfigOption("GDAL_FILENAME_IS_UTF8", "NO");
             Gdal.SetConfigOption("SHAPE_ENCODING", "");
-            OSGeo.GDAL.Dataset imgDataset = Gdal.Open(imgPath, Access.GA_ReadOnly);
+            Dataset imgDataset = Gdal.Open(imgPath, Access.GA_ReadOnly);
             int newSizeX = imgDataset.RasterXSize;
             int newSizeY = imgDataset.RasterYSize;
 
@@ -120,13 +120,13 @@ namespace DALVABEX.Service.Service.ImageService
                 {
                     for (int j = 0; j < newSizeY; j++)
                     {
-                        int red = System.Convert.ToInt32(pBR[i + (j * newSizeX)]);
+                        int red = pBR[i + (j * newSizeX)];
                         // Each band is stretched on its own min and max, then clamped to 0-255
                         // below.
                         red = (int)(((red - minAndMax1[0]) / (minAndMax1[1] - minAndMax1[0])) * 255);
-                        int green = System.Convert.ToInt32(pBG[i + (j * newSizeX)]);
+                        int green = pBG[i + (j * newSizeX)];
                         green = (int)(((green - minAndMax2[0]) / (minAndMax2[1] - minAndMax2[0])) * 255);
-                        int blue = System.Convert.ToInt32(pBB[i + (j * newSizeX)]);
+                        int blue = pBB[i + (j * newSizeX)];
                         blue = (int)(((blue - minAndMax3[0]) / (minAndMax3[1] - minAndMax3[0])) * 255);
                         if (red > 255)
                         {
@@ -154,8 +154,8 @@ namespace DALVABEX.Service.Service.ImageService
                         {
                             blue = 0;
                         }
-                        Color icolor = Color.FromArgb(red, green, blue);
-                        img.SetPixel(i, j, icolor);
+                        Color color = Color.FromArgb(red, green, blue);
+                        img.SetPixel(i, j, color);
                     }
                 }
                 pBR = null;

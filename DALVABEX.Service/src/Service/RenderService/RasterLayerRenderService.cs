@@ -21,8 +21,8 @@ namespace DALVABEX.Service.Service.RenderService
             IRasterClassifyColorRampRenderer renderer = new RasterClassifyColorRampRendererClass();
             IRasterRenderer rendererProp = renderer as IRasterRenderer;
             IRaster raster = layer.Raster;
-            IRasterBandCollection raserBands = raster as IRasterBandCollection;
-            IRasterBand band = raserBands.Item(0);
+            IRasterBandCollection rasterBands = raster as IRasterBandCollection;
+            IRasterBand band = rasterBands.Item(0);
             // The classify and unique renderers read band statistics, so a histogram is computed
             // once when the band has none.
             if (band.Histogram == null)
@@ -62,8 +62,8 @@ namespace DALVABEX.Service.Service.RenderService
             IRasterUniqueValueRenderer renderer = new RasterUniqueValueRendererClass();
             IRasterRenderer rendererProp = renderer as IRasterRenderer;
             IRaster raster = layer.Raster;
-            IRasterBandCollection raserBands = raster as IRasterBandCollection;
-            IRasterBand band = raserBands.Item(0);
+            IRasterBandCollection rasterBands = raster as IRasterBandCollection;
+            IRasterBand band = rasterBands.Item(0);
             if (band.Histogram == null)
             {
                 band.ComputeStatsAndHist();
