@@ -318,33 +318,33 @@ namespace DALVABEX.Map
         //高分矩形框点击事件
         private void graphicsLayer_MouseLeftButtonDown(object sender, GraphicMouseButtonEventArgs e)
         {
-            Graphic _graphic = e.Graphic;
-            _graphic.Selected = !_graphic.Selected;
-            _graphic.Symbol = new SimpleFillSymbol() { BorderBrush = _graphic.Selected ? Brushes.Red : Brushes.Blue, Fill = new SolidColorBrush(_graphic.Selected ? Color.FromArgb(100, 252, 96, 96) : Color.FromArgb(100, 0, 174, 239)) };
-            if (_graphic.Selected)
+            Graphic graphic = e.Graphic;
+            graphic.Selected = !graphic.Selected;
+            graphic.Symbol = new SimpleFillSymbol() { BorderBrush = graphic.Selected ? Brushes.Red : Brushes.Blue, Fill = new SolidColorBrush(graphic.Selected ? Color.FromArgb(100, 252, 96, 96) : Color.FromArgb(100, 0, 174, 239)) };
+            if (graphic.Selected)
             {
                 // dataid, path and row are called with ToString() and must not be null. Only
                 // datadate and cloudcover fall back to 未知.
-                this.DataidText.Text = _graphic.Attributes["dataid"].ToString();
-                this.PathText.Text = _graphic.Attributes["path"].ToString();
-                this.RowText.Text = _graphic.Attributes["row"].ToString();
-                this.DatadateText.Text = _graphic.Attributes["datadate"] == null ? "未知" : _graphic.Attributes["datadate"].ToString();
-                this.CloudcoverText.Text = _graphic.Attributes["cloudcover"] == null ? "未知" : _graphic.Attributes["cloudcover"].ToString();
+                this.DataidText.Text = graphic.Attributes["dataid"].ToString();
+                this.PathText.Text = graphic.Attributes["path"].ToString();
+                this.RowText.Text = graphic.Attributes["row"].ToString();
+                this.DatadateText.Text = graphic.Attributes["datadate"] == null ? "未知" : graphic.Attributes["datadate"].ToString();
+                this.CloudcoverText.Text = graphic.Attributes["cloudcover"] == null ? "未知" : graphic.Attributes["cloudcover"].ToString();
             }
             // Deselecting hides the grid at once, so only the fade-in is ever seen. Several
             // graphics can be selected at the same time, and the grid shows whichever was clicked
             // last.
-            this.InfoGrid.Visibility = _graphic.Selected ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+            this.InfoGrid.Visibility = graphic.Selected ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
 
             DoubleAnimation doubleAnimation = new DoubleAnimation();
-            doubleAnimation.From = _graphic.Selected ? 0 : 1;
-            doubleAnimation.To = _graphic.Selected ? 1 : 0;
+            doubleAnimation.From = graphic.Selected ? 0 : 1;
+            doubleAnimation.To = graphic.Selected ? 1 : 0;
             doubleAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(500));
             // FillBehavior.Stop releases the animated value when the fade ends. The next line sets
             // the same end value as a local value so the opacity stays there afterwards.
             doubleAnimation.FillBehavior = FillBehavior.Stop;
             this.InfoGrid.BeginAnimation(OpacityProperty, doubleAnimation);
-            this.InfoGrid.Opacity = _graphic.Selected ? 1 : 0;
+            this.InfoGrid.Opacity = graphic.Selected ? 1 : 0;
         }
 
         //地图放大
@@ -479,14 +479,14 @@ namespace DALVABEX.Map
         private void InitDownloadTasks()
         {
             DALVABEX.Control.DownloadControl downloadControl = new DALVABEX.Control.DownloadControl();
-            List<DownloadFile> Files = downloadControl.GetResumeTasks();
-            foreach (DownloadFile df in Files)
+            List<DownloadFile> files = downloadControl.GetResumeTasks();
+            foreach (DownloadFile df in files)
             {
                 // Only .zip, .hdf, .tgz, .tif and .gz map to an icon path. .gz shares zip.png and
                 // .tif uses bmp.png; any other file is listed without an icon.
                 df.IconSource = GetFileIcon(System.IO.Path.GetExtension(df.FileName));
                 // Each resumed file gets its own DownloadControl instance.
-                df.Status = 2;
+                df.Status = (long)DownloadFile.DownloadStatus.Stop;
                 AppConstant.DownloadProgressList.Add(df);
 
                 DALVABEX.Control.DownloadControl dc = new DALVABEX.Control.DownloadControl();
@@ -508,8 +508,7 @@ namespace DALVABEX.Map
                 default: break;
             }
             if (strDir.Length == 0) return null;
-            BitmapImage image = new BitmapImage(new Uri(strDir));
-            return image;
+            return new BitmapImage(new Uri(strDir));
         }
 
         //系统时间
@@ -662,14 +661,14 @@ namespace DALVABEX.Map
             // [[116.3,39.9],[117,40]] gives "116.3 39.9,117 40". The point order is kept as given.
             AppConstant.SearchPolygonStr = sb.ToString();
 
-             Graphic _drawGraphic = new Graphic()
+             Graphic drawGraphic = new Graphic()
              {
                 Geometry = CreatePolygon(pts),
                 Symbol = new SimpleFillSymbol() { BorderBrush = Brushes.Red, Fill = new SolidColorBrush(Color.FromArgb(100, 255, 0, 0)) }
              };
              // Only one search shape is kept at a time.
              this._graphicsLayer.Graphics.Clear();
-             this._graphicsLayer.Graphics.Add(_drawGraphic);
+             this._graphicsLayer.Graphics.Add(drawGraphic);
 
             // The draw tool turns off after one shape, and the cursor is reset because
             // Map_MouseEnter only updates it on entry.
@@ -702,8 +701,7 @@ namespace DALVABEX.Map
             System.Collections.ObjectModel.ObservableCollection<ESRI.ArcGIS.Client.Geometry.PointCollection> pointCollect = new System.Collections.ObjectModel.ObservableCollection<ESRI.ArcGIS.Client.Geometry.PointCollection>();
             pointCollect.Add(ptsCollection);
 
-            Polygon polygon = new Polygon() {Rings = pointCollect, SpatialReference = new SpatialReference(3857) };
-            return polygon;
+            return new Polygon() {Rings = pointCollect, SpatialReference = new SpatialReference(3857) };
         }
 
         /// <summary>

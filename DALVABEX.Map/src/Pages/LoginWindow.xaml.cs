@@ -103,8 +103,8 @@ namespace DALVABEX.Map.Pages
         {
             var users = _gsUserControl.GetDBUserList();
             // A saved account of Type 0 fills the form, the first one if there are several.
-            var checkOut = users.Any(x => x.Type == 0);
-            if (checkOut)
+            var hasSavedUser = users.Any(x => x.Type == 0);
+            if (hasSavedUser)
             {
                 var user = users.FirstOrDefault(x => x.Type == 0);
                 this.Dispatcher.Invoke(() =>
@@ -118,10 +118,10 @@ namespace DALVABEX.Map.Pages
             // files are deleted. A missing folder throws into the constructor's catch, and no
             // captcha is then loaded.
             string path = string.Format("{0}Cache", AppDomain.CurrentDomain.BaseDirectory);
-            var di = System.IO.Directory.GetFiles(path);
-            for (int i = 0; i < di.Length; i++)
+            var files = System.IO.Directory.GetFiles(path);
+            for (int i = 0; i < files.Length; i++)
             {
-                System.IO.File.Delete(di[i]);
+                System.IO.File.Delete(files[i]);
             }
             #endregion
             ChangeValidateCode();
