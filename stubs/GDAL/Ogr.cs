@@ -20,7 +20,6 @@ namespace OSGeo.OGR
         const string Lib = Native.Lib;
         [DllImport(Lib)] public static extern void OGRRegisterAll();
         [DllImport(Lib)] public static extern IntPtr GDALOpenEx(string path, uint flags, IntPtr drivers, IntPtr options, IntPtr siblings);
-        [DllImport(Lib)] public static extern void GDALClose(IntPtr ds);
         [DllImport(Lib)] public static extern IntPtr GDALGetDriverByName(string name);
         [DllImport(Lib)] public static extern IntPtr GDALCreate(IntPtr driver, string path, int xSize, int ySize, int bands, int type, string[] options);
         [DllImport(Lib)] public static extern int GDALDatasetGetLayerCount(IntPtr ds);
@@ -111,7 +110,7 @@ namespace OSGeo.OGR
 
         public void Dispose()
         {
-            if (_handle != IntPtr.Zero) OgrNative.GDALClose(_handle);
+            if (_handle != IntPtr.Zero) Native.GDALClose(_handle);
             _handle = IntPtr.Zero;
         }
     }
